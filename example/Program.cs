@@ -23,12 +23,13 @@ namespace Example
             parser.Add(new Argument("expression", "-e", "--expression", typeof(string), false, "Equation given on the command line."));
             parser.Add(new Argument("output", "-o", "--output", typeof(string), false, "File to write the result to."));
             parser.Add(new Argument("format", "-f", "--format", typeof(string), false, "Format of the output file, for example csv."));
+            parser.Add(new Argument("append", "-a", "--append", typeof(bool), false, "Appends the result to the output file."));
             parser.Add(new Argument("lower", "-l", "--lower", typeof(double), false, "Lower bound of the interval."));
             parser.Add(new Argument("upper", "-u", "--upper", typeof(double), false, "Upper bound of the interval."));
 
             parser.AddMutuallyExclusiveGroup(new List<string>() { "verbose", "quiet" });
             parser.AddMutuallyDependenteGroup(new List<string>() { "lower", "upper" });
-            parser.AddDependencyGroup("output", new List<string>() { "format" });
+            parser.AddDependencyGroup("output", new List<string>() { "format", "append" });
             parser.AddRequiredGroup(new List<string>() { "input", "expression" });
 
             foreach (var entry in parser.Parse(args))

@@ -150,7 +150,7 @@ namespace CLParser
             globalArgs.ParseNonBooleanArguments(arguments, parameters);
             globalArgs.ParseNonBooleanListArguments(arguments, parameters);
             // Group and dependency checks read the parsed keys, so they must run after all
-            // parsing. That includes defaults and bool entries, which are always present.
+            // parsing. That includes defaults; bool entries are always present and count when true.
             parameters.CheckForRequiredGroups(GetRequiredGroups(), arguments);
             parameters.CheckDependencies(GetDependencies(), arguments);
 

@@ -44,7 +44,7 @@ namespace CLParser.Tests
                 Assert.Contains("= ABOUT =", output);
                 Assert.Contains("Solves an equation with the chosen method and writes the result.", output);
                 Assert.Contains("= PARAMETERS HELP =", output);
-                foreach (var name in new[] { "verbose", "quiet", "method", "steps", "input", "expression", "output", "format", "lower", "upper" })
+                foreach (var name in new[] { "verbose", "quiet", "method", "steps", "input", "expression", "output", "format", "append", "lower", "upper" })
                 {
                     Assert.Contains(string.Format("Parameter: {0} ", name), output);
                 }
@@ -90,6 +90,9 @@ namespace CLParser.Tests
         public void DependantNeedsItsDependency()
         {
             AssertError("ERROR: output is required for the following argument(s): -f", "-m", "x", "-i", "a.csv", "-f", "csv");
+            AssertError("ERROR: output is required for the following argument(s): -a", "-m", "x", "-i", "a.csv", "-a");
+            // A bool dependant that is not given is false, and needs no dependency.
+            Assert.Equal(0, Run("-m", "x", "-i", "a.csv").ExitCode);
             var (exitCode, output) = Run("-m", "x", "-i", "a.csv", "-f", "csv", "-o", "r.txt");
             Assert.Equal(0, exitCode);
             Assert.Contains("format=csv\n", output);

@@ -19,6 +19,7 @@ namespace CLParser.Tests
             parser.Add(new Argument("quiet", "-q", "--quiet", typeof(bool), false, "A flag."));
             parser.Add(new Argument("color", "-k", "--color", typeof(bool), false, "A flag on by default.", defaultValue: true));
             parser.Add(new Argument("input", "-i", "--input", typeof(List<string>), false, "A list.", allowList: true));
+            parser.Add(new Argument("sizes", "-z", "--sizes", typeof(int), false, "A list declared by its element type.", allowList: true));
             return parser;
         }
 
@@ -51,8 +52,9 @@ namespace CLParser.Tests
         [Fact]
         public void ListOptionCollectsValuesUpToTheNextOption()
         {
-            var parsed = NewParser().Parse(new[] { "-i", "a.csv", "b.csv", "-s", "x" });
-            Assert.Equal(new List<string>() { "a.csv", "b.csv" }, parsed["input"]);
+            var parsed = NewParser().Parse(new[] { "-i", "a.csv", "b.csv", "-z", "1", "2", "-s", "x" });
+            Assert.Equal(new List<string>() { "a.csv", "b.csv" }, Assert.IsType<List<string>>(parsed["input"]));
+            Assert.Equal(new List<int>() { 1, 2 }, Assert.IsType<List<int>>(parsed["sizes"]));
             Assert.Equal("x", parsed["name"]);
         }
 

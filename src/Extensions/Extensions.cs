@@ -8,7 +8,8 @@ namespace CLParser.Extensions
     {
         /// <summary>
         /// Checks that each group has at least one member among the parsed keys. Those keys include
-        /// defaults and every bool option. Single requires exactly one argument per name.
+        /// defaults, and every bool option, which counts only when true. Single requires exactly
+        /// one argument per name.
         /// </summary>
         public static void CheckForRequiredGroups(this Dictionary<string, object> parameters, List<List<string>> requiredGroups, List<Argument> arguments)
         {
@@ -21,7 +22,7 @@ namespace CLParser.Extensions
 
                 foreach (var arg in group)
                 {
-                    if (params2.Contains(arg))
+                    if (params2.Contains(arg) && !false.Equals(parameters[arg]))
                     {
                         atLeastOne++;
                     }
@@ -36,7 +37,7 @@ namespace CLParser.Extensions
         /// <summary>
         /// For each dependant present, the dependency must also be present, or the process exits.
         /// For example, with dependency "out" and dependants ["fmt"], supplying fmt without out
-        /// fails.
+        /// fails. A bool option is always among the keys, so it counts as present only when true.
         /// </summary>
         public static void CheckDependencies(this Dictionary<string, object> parameters, List<ValueTuple<string, List<string>>> dependencies, List<Argument> arguments)
         {
@@ -48,9 +49,9 @@ namespace CLParser.Extensions
 
                 foreach (var dependant in dependants)
                 {
-                    if (params2.Contains(dependant))
+                    if (params2.Contains(dependant) && !false.Equals(parameters[dependant]))
                     {
-                        if (!params2.Contains(dependency))
+                        if (!params2.Contains(dependency) || false.Equals(parameters[dependency]))
                         {
                             requirementsNotMetBy.Add(dependant);
                         }
@@ -161,7 +162,7 @@ namespace CLParser.Extensions
             }
 
             // Second pass for combined flags. For example, "-ab" sets both a and b to true when
-            // both are short options.
+            // both are short bool options.
             foreach (var clArg in clArgs)
             {
                 if (IsStringOfShortArgs(clArg, arguments))
@@ -170,8 +171,11 @@ namespace CLParser.Extensions
                     {
                         if (singleChar != '-')
                         {
-                            var argName = arguments.Where(x => x.ShortArgument == singleChar.ToString() || x.ShortArgument == string.Concat("-", singleChar.ToString())).Select(x => x.Name).Single();
-                            parameters[argName] = true;
+                            var argument = arguments.Where(x => x.ShortArgument == singleChar.ToString() || x.ShortArgument == string.Concat("-", singleChar.ToString())).Single();
+                            if (argument.TypeOf.Equals(typeof(bool)))
+                            {
+                                parameters[argument.Name] = true;
+                            }
                         }
                     }
                 }
@@ -273,23 +277,25 @@ namespace CLParser.Extensions
                     {
                         if (arg.AllowList)
                         {
-                            if (!(arg.TypeOf is System.Collections.IList && arg.TypeOf.GetType().IsGenericType))
+                            // Collects tokens from the first value onward until the next known
+                            // option or combined short-flag string.
+                            for (var i = clArgIndicies[arg.Name]; i < clArgs.Count; i++)
                             {
-                                // Collects tokens from the first value onward until the next known
-                                // option or combined short-flag string.
-                                for (var i = clArgIndicies[arg.Name]; i < clArgs.Count; i++)
+                                if (!mutualParams.Contains(clArgs[i]) && !IsStringOfShortArgs(clArgs[i], arguments))
                                 {
-                                    if (!mutualParams.Contains(clArgs[i]) && !IsStringOfShortArgs(clArgs[i], arguments))
-                                    {
-                                        values.Add(clArgs[i]);
-                                    }
-                                    else
-                                    {
-                                        break;
-                                    }
+                                    values.Add(clArgs[i]);
                                 }
-                                parameters[arg.Name] = Convert.ChangeType(values, arg.TypeOf);
+                                else
+                                {
+                                    break;
+                                }
                             }
+                            // A generic type such as List<string> holds values of its type argument; any
+                            // other type, such as int, is the type of each value.
+                            var elementType = arg.TypeOf.IsGenericType ? arg.TypeOf.GetGenericArguments()[0] : arg.TypeOf;
+                            var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
+                            values.ForEach(x => list.Add(Convert.ChangeType(x, elementType)));
+                            parameters[arg.Name] = list;
                         }
                     }
                 }
