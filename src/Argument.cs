@@ -9,7 +9,7 @@ namespace CLParser
     public class Argument
     {
         /// <summary>
-        /// Name of the argument. This is an arbitrary name bit is needed to associate the values parsed from the command line.
+        /// Name of the argument. This is an arbitrary name but is needed to associate the values parsed from the command line.
         /// </summary>
         public string Name;
         /// <summary>

@@ -16,7 +16,7 @@ namespace CLParser
             var indent = 2;
             var spacer = 4;
             // Width of the left column. Max throws if the parser has no arguments.
-            var maxArgLength = GetMaxArgLenth(parser.Arguments);
+            var maxArgLength = GetMaxArgLength(parser.Arguments);
 
             var console = new ConsoleStringBuilder(width); 
             console.WriteHorizontalLine('=', " ABOUT ");
@@ -47,7 +47,7 @@ namespace CLParser
         /// Measures every left-column line exactly as WriteArgumentInfo formats it. For example,
         /// "Required: False" counts as 15 characters.
         /// </summary>
-        private static int GetMaxArgLenth(List<Argument> arguments)
+        private static int GetMaxArgLength(List<Argument> arguments)
         {
             var lengths = new List<int>();
             foreach (var item in arguments)

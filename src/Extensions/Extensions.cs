@@ -13,23 +13,23 @@ namespace CLParser.Extensions
         /// </summary>
         public static void CheckForRequiredGroups(this Dictionary<string, object> parameters, List<List<string>> requiredGroups, List<Argument> arguments)
         {
-            var params2 = parameters.Keys;
+            var parameterNames = parameters.Keys;
 
             foreach (var group in requiredGroups)
             {
                 var atLeastOne = 0;
-                var strings = group.Select(x => arguments.Where(y => y.Name == x).Select(y => y.ShortArgument).Single()).ToList(); 
+                var groupShortArguments = group.Select(x => arguments.Where(y => y.Name == x).Select(y => y.ShortArgument).Single()).ToList(); 
 
                 foreach (var arg in group)
                 {
-                    if (params2.Contains(arg) && !false.Equals(parameters[arg]))
+                    if (parameterNames.Contains(arg) && !false.Equals(parameters[arg]))
                     {
                         atLeastOne++;
                     }
                 } 
                 if (atLeastOne < 1)
                 {
-                    ExitOnError(string.Format("ERROR: At least one of the following arguments is required: {0}", strings.BuildStringFromList()));
+                    ExitOnError(string.Format("ERROR: At least one of the following arguments is required: {0}", groupShortArguments.BuildStringFromList()));
                 }
             }
         }
@@ -41,7 +41,7 @@ namespace CLParser.Extensions
         /// </summary>
         public static void CheckDependencies(this Dictionary<string, object> parameters, List<ValueTuple<string, List<string>>> dependencies, List<Argument> arguments)
         {
-            var params2 = parameters.Keys;
+            var parameterNames = parameters.Keys;
 
             foreach ((var dependency, var dependants) in dependencies)
             {
@@ -49,9 +49,9 @@ namespace CLParser.Extensions
 
                 foreach (var dependant in dependants)
                 {
-                    if (params2.Contains(dependant) && !false.Equals(parameters[dependant]))
+                    if (parameterNames.Contains(dependant) && !false.Equals(parameters[dependant]))
                     {
-                        if (!params2.Contains(dependency) || false.Equals(parameters[dependency]))
+                        if (!parameterNames.Contains(dependency) || false.Equals(parameters[dependency]))
                         {
                             requirementsNotMetBy.Add(dependant);
                         }
@@ -240,7 +240,7 @@ namespace CLParser.Extensions
         public static void ParseNonBooleanArguments(this List<string> clArgs, List<Argument> arguments, Dictionary<string, object> parameters)
         {
             // Exits on a missing value before any conversion takes place.
-            var clArgIndicies = GetNonBooleanArgumentIndices(clArgs, arguments);
+            var clArgIndices = GetNonBooleanArgumentIndices(clArgs, arguments);
             
             foreach (var arg in arguments)
             {
@@ -250,10 +250,10 @@ namespace CLParser.Extensions
                     {
                         if (!arg.AllowList)
                         {
-                            var getValue = clArgs[clArgIndicies[arg.Name]];
+                            var value = clArgs[clArgIndices[arg.Name]];
                             // Convert.ChangeType throws on text that does not fit the type, for
                             // example "abc" for int.
-                            parameters[arg.Name] = Convert.ChangeType(getValue, arg.TypeOf);
+                            parameters[arg.Name] = Convert.ChangeType(value, arg.TypeOf);
                         }
                     }
                 }
@@ -262,11 +262,11 @@ namespace CLParser.Extensions
 
         public static void ParseNonBooleanListArguments(this List<string> clArgs, List<Argument> arguments, Dictionary<string, object> parameters)
         {
-            var clArgIndicies = GetNonBooleanArgumentIndices(clArgs, arguments);
+            var clArgIndices = GetNonBooleanArgumentIndices(clArgs, arguments);
             List<string> values;
             var shortArgs = arguments.Select(x => x.ShortArgument);
             var longArgs = arguments.Select(x => x.LongArgument);            
-            var mutualParams = shortArgs.Union(longArgs).ToList();
+            var argumentForms = shortArgs.Union(longArgs).ToList();
 
             foreach (var arg in arguments)
             {
@@ -279,9 +279,9 @@ namespace CLParser.Extensions
                         {
                             // Collects tokens from the first value onward until the next known
                             // option or combined short-flag string.
-                            for (var i = clArgIndicies[arg.Name]; i < clArgs.Count; i++)
+                            for (var i = clArgIndices[arg.Name]; i < clArgs.Count; i++)
                             {
-                                if (!mutualParams.Contains(clArgs[i]) && !IsStringOfShortArgs(clArgs[i], arguments))
+                                if (!argumentForms.Contains(clArgs[i]) && !IsStringOfShortArgs(clArgs[i], arguments))
                                 {
                                     values.Add(clArgs[i]);
                                 }
