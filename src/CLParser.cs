@@ -136,23 +136,22 @@ namespace CLParser
             }
 
             var globalArgs = args.ToList();
-            var arguments = Arguments;
             var parameters = new Dictionary<string, object>();
 
             // Order matters. Defaults come first so parsed values replace them. The token-level
             // checks can exit before any conversion. Bool parsing runs before value parsing.
-            parameters.PopulateDefaultArguments(arguments);
-            globalArgs.CheckForRequiredArguments(arguments);
-            globalArgs.CheckForDuplicateArguments(arguments);
+            parameters.PopulateDefaultArguments(Arguments);
+            globalArgs.CheckForRequiredArguments(Arguments);
+            globalArgs.CheckForDuplicateArguments(Arguments);
             globalArgs.CheckForMutuallyExclusiveArguments(GetMutuallyExclusiveGroups());
             globalArgs.CheckForMutuallyDependentArguments(GetMutuallyDependentGroups());
-            globalArgs.ParseBooleanArguments(arguments, parameters);
-            globalArgs.ParseNonBooleanArguments(arguments, parameters);
-            globalArgs.ParseNonBooleanListArguments(arguments, parameters);
+            globalArgs.ParseBooleanArguments(Arguments, parameters);
+            globalArgs.ParseNonBooleanArguments(Arguments, parameters);
+            globalArgs.ParseNonBooleanListArguments(Arguments, parameters);
             // Group and dependency checks read the parsed keys, so they must run after all
             // parsing. That includes defaults; bool entries are always present and count when true.
-            parameters.CheckForRequiredGroups(GetRequiredGroups(), arguments);
-            parameters.CheckDependencies(GetDependencies(), arguments);
+            parameters.CheckForRequiredGroups(GetRequiredGroups(), Arguments);
+            parameters.CheckDependencies(GetDependencies(), Arguments);
 
             return parameters;
         }

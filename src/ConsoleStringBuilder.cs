@@ -106,7 +106,6 @@ namespace CLParser
         public void WriteNice(string words, int indentation)
         {
             var wordArray = words.Split(' ');
-            var wordLength = WindowWidth;
             CursorLeft = indentation;
 
             foreach (var item in wordArray)
@@ -121,13 +120,13 @@ namespace CLParser
                     }
                     // A word too long to fit even on a fresh row is written as is and left to wrap
                     // character by character.
-                    if (CursorLeft == indentation && item.Length + indentation > wordLength)
+                    if (CursorLeft == indentation && item.Length + indentation > WindowWidth)
                     {
                         Write(string.Format("{0} ", item));
                         wroteLongWord = true;
                         break;
                     }
-                    if (CursorLeft + item.Length > wordLength)
+                    if (CursorLeft + item.Length > WindowWidth)
                     {
                         SetCursorPosition(indentation, CursorTop + 1);
                         continue;
@@ -140,11 +139,11 @@ namespace CLParser
                 }
                 // A word that exactly fills the row gets no trailing space, so it does not spill a
                 // blank onto the next row.
-                if (CursorLeft + item.Length == wordLength)
+                if (CursorLeft + item.Length == WindowWidth)
                 {
                     Write(string.Format("{0}", item));
                 }
-                else if (CursorLeft + item.Length < wordLength)
+                else if (CursorLeft + item.Length < WindowWidth)
                 {
                     Write(string.Format("{0} ", item));
                 }

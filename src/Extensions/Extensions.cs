@@ -248,13 +248,10 @@ namespace CLParser.Extensions
                 {
                     if (!arg.AllowList && !arg.TypeOf.Equals(typeof(bool)))
                     {
-                        if (!arg.AllowList)
-                        {
-                            var value = clArgs[clArgIndices[arg.Name]];
-                            // Convert.ChangeType throws on text that does not fit the type, for
-                            // example "abc" for int.
-                            parameters[arg.Name] = Convert.ChangeType(value, arg.TypeOf);
-                        }
+                        var value = clArgs[clArgIndices[arg.Name]];
+                        // Convert.ChangeType throws on text that does not fit the type, for
+                        // example "abc" for int.
+                        parameters[arg.Name] = Convert.ChangeType(value, arg.TypeOf);
                     }
                 }
             }
